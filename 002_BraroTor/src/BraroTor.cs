@@ -172,7 +172,7 @@ namespace BraroTor
 			return array;
 		}
 
-		private int[] getLayerArray(int type)
+		public int[] getLayerArray(int type)
 		{
 			int[] array = new int[type - 1];
 			switch (type)
