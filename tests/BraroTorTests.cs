@@ -23,6 +23,12 @@ public class BraroTorTests
         }
     }
 
+    private static Color Pixel(string file, int x)
+    {
+        using(Bitmap bitmap = new Bitmap(file))
+            return bitmap.GetPixel(x, 0);
+    }
+
     [Fact]
     public void Point3Arithmetic()
     {
@@ -86,5 +92,22 @@ public class BraroTorTests
                 }
             }
         }
+    }
+
+    [Fact]
+    public void CompositeDecalsBlendsByAlphaAndCleansUp()
+    {
+        string dir = TempDir("art.v2");
+        string decal = Path.Combine(dir, "decal.bmp"), alpha = Path.Combine(dir, "alpha.bmp"), diffuse = Path.Combine(dir, "diffuse.bmp");
+        WriteBmp(decal, Color.FromArgb(200, 100, 50), Color.FromArgb(200, 100, 50), Color.FromArgb(200, 100, 50));
+        WriteBmp(alpha, Color.FromArgb(0, 0, 255), Color.FromArgb(255, 255, 0), Color.FromArgb(0, 0, 128));
+        WriteBmp(diffuse, Color.FromArgb(10, 20, 30), Color.FromArgb(10, 20, 30), Color.FromArgb(10, 20, 30));
+        new DecalCompositer().CompositeDecals(decal, alpha, diffuse);
+        Assert.Equal(Color.FromArgb(200, 100, 50).ToArgb(), Pixel(diffuse, 0).ToArgb());
+        Assert.Equal(Color.FromArgb(10, 20, 30).ToArgb(), Pixel(diffuse, 1).ToArgb());
+        Assert.Equal(Color.FromArgb(105, 60, 40).ToArgb(), Pixel(diffuse, 2).ToArgb());
+        Assert.False(File.Exists(decal));
+        Assert.False(File.Exists(alpha));
+        Assert.False(File.Exists("C:\\TerrainBake_diffuse_TempFile.bmp"));
     }
 }

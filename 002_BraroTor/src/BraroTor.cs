@@ -89,7 +89,7 @@ namespace BraroTor
 		{
 			Bitmap bitmap = new Bitmap(decal);
 			Bitmap bitmap2 = new Bitmap(alpha);
-			int num = diffuse.IndexOf('.');
+			int num = diffuse.LastIndexOf('.');
 			int length = diffuse.Length - num;
 			string text = diffuse.Substring(num, length);
 			string text2 = "C:\\TerrainBake_diffuse_TempFile" + text;
