@@ -13,12 +13,13 @@ public class BraroTorTests
         return dir;
     }
 
-    private static void WriteBmp(string file, params Color[] row)
+    private static void WriteBmp(string file, PixelFormat format, int height, params Color[] row)
     {
-        using(Bitmap bitmap = new Bitmap(row.Length, 1, PixelFormat.Format24bppRgb))
+        using(Bitmap bitmap = new Bitmap(row.Length, height, format))
         {
-            for(int i = 0; i < row.Length; i++)
-                bitmap.SetPixel(i, 0, row[i]);
+            for(int y = 0; y < height; y++)
+                for(int i = 0; i < row.Length; i++)
+                    bitmap.SetPixel(i, y, row[i]);
             bitmap.Save(file, ImageFormat.Bmp);
         }
     }
@@ -73,21 +74,27 @@ public class BraroTorTests
     [Fact]
     public void CreateAlphaMapsWritesOneGreyLayerPerColour()
     {
-        string mask = Path.Combine(TempDir("mask"), "mask.bmp");
+        string mask = Path.Combine(TempDir("mask"), "mask.bmp"), mask32 = Path.Combine(TempDir("mask32"), "mask.bmp");
         Color[] colours = { Color.Blue, Color.Lime, Color.Cyan, Color.White, Color.Yellow, Color.Magenta, Color.Red, Color.Black };
-        WriteBmp(mask, colours);
+        WriteBmp(mask, PixelFormat.Format24bppRgb, 1, colours);
         TerrainMaskConverter converter = new TerrainMaskConverter();
         converter.createAlphaMaps(mask, converter.getLayerArray(8));
-        for(int layer = 0; layer < 7; layer++)
+        // A 32-bit mask, named without its folder from inside it.
+        WriteBmp(mask32, PixelFormat.Format32bppArgb, 1, colours);
+        string cwd = Directory.GetCurrentDirectory();
+        Directory.SetCurrentDirectory(Path.GetDirectoryName(mask32));
+        try { converter.createAlphaMaps("mask.bmp", converter.getLayerArray(8)); }
+        finally { Directory.SetCurrentDirectory(cwd); }
+        for(int layer = 0; layer < 14; layer++)
         {
-            string file = Path.Combine(Path.GetDirectoryName(mask), "mask_Layer" + (layer + 1) + ".bmp");
+            string file = Path.Combine(Path.GetDirectoryName(layer < 7 ? mask : mask32), "mask_Layer" + (layer % 7 + 1) + ".bmp");
             using(Bitmap bitmap = new Bitmap(file))
             {
                 Assert.Equal(PixelFormat.Format24bppRgb, bitmap.PixelFormat);
                 for(int x = 0; x < colours.Length; x++)
                 {
                     Color c = bitmap.GetPixel(x, 0);
-                    int expected = x == layer ? 255 : 0;
+                    int expected = x == layer % 7 ? 255 : 0;
                     Assert.Equal(new[] { expected, expected, expected }, new int[] { c.R, c.G, c.B });
                 }
             }
@@ -98,16 +105,26 @@ public class BraroTorTests
     public void CompositeDecalsBlendsByAlphaAndCleansUp()
     {
         string dir = TempDir("art.v2");
-        string decal = Path.Combine(dir, "decal.bmp"), alpha = Path.Combine(dir, "alpha.bmp"), diffuse = Path.Combine(dir, "diffuse.bmp");
-        WriteBmp(decal, Color.FromArgb(200, 100, 50), Color.FromArgb(200, 100, 50), Color.FromArgb(200, 100, 50));
-        WriteBmp(alpha, Color.FromArgb(0, 0, 255), Color.FromArgb(255, 255, 0), Color.FromArgb(0, 0, 128));
-        WriteBmp(diffuse, Color.FromArgb(10, 20, 30), Color.FromArgb(10, 20, 30), Color.FromArgb(10, 20, 30));
+        string decal = Path.Combine(dir, "decal.bmp"), alpha = Path.Combine(dir, "alpha.bmp"), diffuse = Path.Combine(dir, "diffuse");
+        string temp = Path.Combine(Path.GetTempPath(), "TerrainBake_diffuse_TempFile");
+        File.WriteAllText(temp, "left by a failed run");
+        Color paint = Color.FromArgb(200, 100, 50), ground = Color.FromArgb(10, 20, 30);
+        WriteBmp(decal, PixelFormat.Format24bppRgb, 1, paint, paint, paint);
+        WriteBmp(alpha, PixelFormat.Format32bppArgb, 1, Color.FromArgb(0, 0, 255), Color.FromArgb(255, 255, 0), Color.FromArgb(0, 0, 128));
+        WriteBmp(diffuse, PixelFormat.Format24bppRgb, 1, ground, ground, ground);
         new DecalCompositer().CompositeDecals(decal, alpha, diffuse);
-        Assert.Equal(Color.FromArgb(200, 100, 50).ToArgb(), Pixel(diffuse, 0).ToArgb());
-        Assert.Equal(Color.FromArgb(10, 20, 30).ToArgb(), Pixel(diffuse, 1).ToArgb());
+        Assert.Equal(paint.ToArgb(), Pixel(diffuse, 0).ToArgb());
+        Assert.Equal(ground.ToArgb(), Pixel(diffuse, 1).ToArgb());
         Assert.Equal(Color.FromArgb(105, 60, 40).ToArgb(), Pixel(diffuse, 2).ToArgb());
         Assert.False(File.Exists(decal));
         Assert.False(File.Exists(alpha));
-        Assert.False(File.Exists("C:\\TerrainBake_diffuse_TempFile.bmp"));
+        Assert.False(File.Exists(temp));
+        // A decal narrower than the diffuse leaves the rest of each row alone.
+        WriteBmp(decal, PixelFormat.Format24bppRgb, 2, paint, paint, paint, paint);
+        WriteBmp(alpha, PixelFormat.Format24bppRgb, 2, Color.Blue, Color.Blue, Color.Blue, Color.Blue);
+        WriteBmp(diffuse, PixelFormat.Format24bppRgb, 2, ground, ground, ground, ground, ground);
+        new DecalCompositer().CompositeDecals(decal, alpha, diffuse);
+        Assert.Equal(paint.ToArgb(), Pixel(diffuse, 3).ToArgb());
+        Assert.Equal(ground.ToArgb(), Pixel(diffuse, 4).ToArgb());
     }
 }

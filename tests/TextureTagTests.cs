@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using BRATETOR.TextureTag;
 using Xunit;
@@ -23,6 +24,10 @@ public class TextureTagTests
         Assert.Equal("cave", tag.MapFile);
         Assert.Equal(new[] { "rock", "grass" }, System.Array.ConvertAll(tag.Textures, t => t.Name));
         Assert.Equal(new[] { 2.5f, 1f }, System.Array.ConvertAll(tag.Textures, t => t.Scale));
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { Assert.Equal(2.5f, new TagData(file).Textures[0].Scale); }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -52,9 +53,8 @@ namespace BRATETOR.TextureTag
             string attr = xiter.Current.Value;
 
             mName = navigator.Name;
-            // Convert.ToSingle parses with the current culture, so a value like 1.5 reads
-            // differently where the decimal separator is a comma.
-            mScale = Convert.ToSingle(attr);
+            // The scale is read with the invariant culture, so 1.5 reads the same everywhere.
+            mScale = Convert.ToSingle(attr, CultureInfo.InvariantCulture);
         }
     }
 
@@ -108,9 +108,10 @@ namespace BRATETOR.TextureTag
             mMapFile = Path.GetFileNameWithoutExtension(filename).Replace("_TextureTag","");
 
 
-            StreamReader reader = new StreamReader(Filename);
-            parse(reader);
-            reader.Dispose();
+            using(StreamReader reader = new StreamReader(Filename))
+            {
+                parse(reader);
+            }
         }
 
 

@@ -89,21 +89,21 @@ namespace BraroTor
 		{
 			Bitmap bitmap = new Bitmap(decal);
 			Bitmap bitmap2 = new Bitmap(alpha);
-			int num = diffuse.LastIndexOf('.');
+			int num = diffuse.Length - Path.GetExtension(diffuse).Length;
 			int length = diffuse.Length - num;
 			string text = diffuse.Substring(num, length);
-			string text2 = "C:\\TerrainBake_diffuse_TempFile" + text;
-			File.Copy(diffuse, text2);
+			string text2 = Path.Combine(Path.GetTempPath(), "TerrainBake_diffuse_TempFile" + text);
+			File.Copy(diffuse, text2, true);
 			Bitmap bitmap3 = new Bitmap(text2);
-			BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, bitmap.PixelFormat);
-			BitmapData bitmapData2 = bitmap2.LockBits(new Rectangle(0, 0, bitmap2.Width, bitmap2.Height), ImageLockMode.ReadOnly, bitmap2.PixelFormat);
-			BitmapData bitmapData3 = bitmap3.LockBits(new Rectangle(0, 0, bitmap3.Width, bitmap3.Height), ImageLockMode.ReadWrite, bitmap3.PixelFormat);
-			for (int i = 0; i < bitmap3.Height; i++)
+			BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
+			BitmapData bitmapData2 = bitmap2.LockBits(new Rectangle(0, 0, bitmap2.Width, bitmap2.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
+			BitmapData bitmapData3 = bitmap3.LockBits(new Rectangle(0, 0, bitmap3.Width, bitmap3.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
+			for (int i = 0; i < Math.Min(bitmap3.Height, Math.Min(bitmap.Height, bitmap2.Height)); i++)
 			{
 				byte* ptr = (byte*)(void*)bitmapData.Scan0 + i * bitmapData.Stride;
 				byte* ptr2 = (byte*)(void*)bitmapData2.Scan0 + i * bitmapData2.Stride;
 				byte* ptr3 = (byte*)(void*)bitmapData3.Scan0 + i * bitmapData3.Stride;
-				for (int j = 0; j < bitmap3.Width; j++)
+				for (int j = 0; j < Math.Min(bitmap3.Width, Math.Min(bitmap.Width, bitmap2.Width)); j++)
 				{
 					float num2 = (float)(int)ptr2[j * 3] / byte.MaxValue;
 					byte b = (byte)((float)(int)ptr3[j * 3 + 2] * (1f - num2) + (float)(int)ptr[j * 3 + 2] * num2);
@@ -199,7 +199,7 @@ namespace BraroTor
 		{
 			Bitmap bitmap = new Bitmap(filename);
 			float[,,] array = new float[bitmap.Height, bitmap.Width, layerArray.Count<int>()];
-			BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, bitmap.PixelFormat);
+			BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
 			for (int i = 0; i < bitmap.Height; i++)
 			{
 				byte* ptr = (byte*)(void*)bitmapData.Scan0 + i * bitmapData.Stride;
@@ -217,11 +217,11 @@ namespace BraroTor
 				}
 			}
 			bitmap.UnlockBits(bitmapData);
-			string directoryName = Path.GetDirectoryName(filename);
+			string directoryName = Path.GetDirectoryName(Path.GetFullPath(filename));
 			string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(filename);
 			for (int l = 0; l < layerArray.Count<int>(); l++)
 			{
-				Bitmap bitmap2 = new Bitmap(bitmap.Width, bitmap.Height, bitmap.PixelFormat);
+				Bitmap bitmap2 = new Bitmap(bitmap.Width, bitmap.Height, PixelFormat.Format24bppRgb);
 				BitmapData bitmapData2 = bitmap2.LockBits(new Rectangle(0, 0, bitmap2.Width, bitmap2.Height), ImageLockMode.WriteOnly, bitmap2.PixelFormat);
 				string text = string.Concat(new object[]
 				{
