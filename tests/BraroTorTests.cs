@@ -85,20 +85,21 @@ public class BraroTorTests
         Directory.SetCurrentDirectory(Path.GetDirectoryName(mask32));
         try { converter.createAlphaMaps("mask.bmp", converter.getLayerArray(8)); }
         finally { Directory.SetCurrentDirectory(cwd); }
-        for(int layer = 0; layer < 14; layer++)
-        {
-            string file = Path.Combine(Path.GetDirectoryName(layer < 7 ? mask : mask32), "mask_Layer" + (layer % 7 + 1) + ".bmp");
-            using(Bitmap bitmap = new Bitmap(file))
+        foreach(string dir in new[] { Path.GetDirectoryName(mask), Path.GetDirectoryName(mask32) })
+            for(int layer = 0; layer < 7; layer++)
             {
-                Assert.Equal(PixelFormat.Format24bppRgb, bitmap.PixelFormat);
-                for(int x = 0; x < colours.Length; x++)
+                string file = Path.Combine(dir, "mask_Layer" + (layer + 1) + ".bmp");
+                using(Bitmap bitmap = new Bitmap(file))
                 {
-                    Color c = bitmap.GetPixel(x, 0);
-                    int expected = x == layer % 7 ? 255 : 0;
-                    Assert.Equal(new[] { expected, expected, expected }, new int[] { c.R, c.G, c.B });
+                    Assert.Equal(PixelFormat.Format24bppRgb, bitmap.PixelFormat);
+                    for(int x = 0; x < colours.Length; x++)
+                    {
+                        Color c = bitmap.GetPixel(x, 0);
+                        int expected = x == layer ? 255 : 0;
+                        Assert.Equal(new[] { expected, expected, expected }, new int[] { c.R, c.G, c.B });
+                    }
                 }
             }
-        }
     }
 
     [Fact]

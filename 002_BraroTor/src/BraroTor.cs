@@ -98,12 +98,14 @@ namespace BraroTor
 			BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
 			BitmapData bitmapData2 = bitmap2.LockBits(new Rectangle(0, 0, bitmap2.Width, bitmap2.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
 			BitmapData bitmapData3 = bitmap3.LockBits(new Rectangle(0, 0, bitmap3.Width, bitmap3.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
-			for (int i = 0; i < Math.Min(bitmap3.Height, Math.Min(bitmap.Height, bitmap2.Height)); i++)
+			int width = Math.Min(bitmap3.Width, Math.Min(bitmap.Width, bitmap2.Width));
+			int height = Math.Min(bitmap3.Height, Math.Min(bitmap.Height, bitmap2.Height));
+			for (int i = 0; i < height; i++)
 			{
 				byte* ptr = (byte*)(void*)bitmapData.Scan0 + i * bitmapData.Stride;
 				byte* ptr2 = (byte*)(void*)bitmapData2.Scan0 + i * bitmapData2.Stride;
 				byte* ptr3 = (byte*)(void*)bitmapData3.Scan0 + i * bitmapData3.Stride;
-				for (int j = 0; j < Math.Min(bitmap3.Width, Math.Min(bitmap.Width, bitmap2.Width)); j++)
+				for (int j = 0; j < width; j++)
 				{
 					float num2 = (float)(int)ptr2[j * 3] / byte.MaxValue;
 					byte b = (byte)((float)(int)ptr3[j * 3 + 2] * (1f - num2) + (float)(int)ptr[j * 3 + 2] * num2);
