@@ -87,45 +87,45 @@ namespace BraroTor
 	{
 		public unsafe void CompositeDecals(string decal, string alpha, string diffuse)
 		{
-			Bitmap bitmap = new Bitmap(decal);
-			Bitmap bitmap2 = new Bitmap(alpha);
-			int num = diffuse.Length - Path.GetExtension(diffuse).Length;
-			int length = diffuse.Length - num;
-			string text = diffuse.Substring(num, length);
-			string text2 = Path.Combine(Path.GetTempPath(), "TerrainBake_diffuse_TempFile" + text);
-			File.Copy(diffuse, text2, true);
-			Bitmap bitmap3 = new Bitmap(text2);
-			BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
-			BitmapData bitmapData2 = bitmap2.LockBits(new Rectangle(0, 0, bitmap2.Width, bitmap2.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
-			BitmapData bitmapData3 = bitmap3.LockBits(new Rectangle(0, 0, bitmap3.Width, bitmap3.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
-			int width = Math.Min(bitmap3.Width, Math.Min(bitmap.Width, bitmap2.Width));
-			int height = Math.Min(bitmap3.Height, Math.Min(bitmap.Height, bitmap2.Height));
+			Bitmap decalBitmap = new Bitmap(decal);
+			Bitmap alphaBitmap = new Bitmap(alpha);
+			int extensionStart = diffuse.Length - Path.GetExtension(diffuse).Length;
+			int extensionLength = diffuse.Length - extensionStart;
+			string extension = diffuse.Substring(extensionStart, extensionLength);
+			string tempFile = Path.Combine(Path.GetTempPath(), "TerrainBake_diffuse_TempFile" + extension);
+			File.Copy(diffuse, tempFile, true);
+			Bitmap diffuseBitmap = new Bitmap(tempFile);
+			BitmapData decalData = decalBitmap.LockBits(new Rectangle(0, 0, decalBitmap.Width, decalBitmap.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
+			BitmapData alphaData = alphaBitmap.LockBits(new Rectangle(0, 0, alphaBitmap.Width, alphaBitmap.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
+			BitmapData diffuseData = diffuseBitmap.LockBits(new Rectangle(0, 0, diffuseBitmap.Width, diffuseBitmap.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
+			int width = Math.Min(diffuseBitmap.Width, Math.Min(decalBitmap.Width, alphaBitmap.Width));
+			int height = Math.Min(diffuseBitmap.Height, Math.Min(decalBitmap.Height, alphaBitmap.Height));
 			for (int i = 0; i < height; i++)
 			{
-				byte* ptr = (byte*)(void*)bitmapData.Scan0 + i * bitmapData.Stride;
-				byte* ptr2 = (byte*)(void*)bitmapData2.Scan0 + i * bitmapData2.Stride;
-				byte* ptr3 = (byte*)(void*)bitmapData3.Scan0 + i * bitmapData3.Stride;
+				byte* decalRow = (byte*)(void*)decalData.Scan0 + i * decalData.Stride;
+				byte* alphaRow = (byte*)(void*)alphaData.Scan0 + i * alphaData.Stride;
+				byte* diffuseRow = (byte*)(void*)diffuseData.Scan0 + i * diffuseData.Stride;
 				for (int j = 0; j < width; j++)
 				{
-					float num2 = (float)(int)ptr2[j * 3] / byte.MaxValue;
-					byte b = (byte)((float)(int)ptr3[j * 3 + 2] * (1f - num2) + (float)(int)ptr[j * 3 + 2] * num2);
-					byte b2 = (byte)((float)(int)ptr3[j * 3 + 1] * (1f - num2) + (float)(int)ptr[j * 3 + 1] * num2);
-					byte b3 = (byte)((float)(int)ptr3[j * 3] * (1f - num2) + (float)(int)ptr[j * 3] * num2);
-					ptr3[j * 3 + 2] = b;
-					ptr3[j * 3 + 1] = b2;
-					ptr3[j * 3] = b3;
+					float weight = (float)(int)alphaRow[j * 3] / byte.MaxValue;
+					byte red = (byte)((float)(int)diffuseRow[j * 3 + 2] * (1f - weight) + (float)(int)decalRow[j * 3 + 2] * weight);
+					byte green = (byte)((float)(int)diffuseRow[j * 3 + 1] * (1f - weight) + (float)(int)decalRow[j * 3 + 1] * weight);
+					byte blue = (byte)((float)(int)diffuseRow[j * 3] * (1f - weight) + (float)(int)decalRow[j * 3] * weight);
+					diffuseRow[j * 3 + 2] = red;
+					diffuseRow[j * 3 + 1] = green;
+					diffuseRow[j * 3] = blue;
 				}
 			}
-			bitmap.UnlockBits(bitmapData);
-			bitmap2.UnlockBits(bitmapData2);
-			bitmap.Dispose();
-			bitmap2.Dispose();
+			decalBitmap.UnlockBits(decalData);
+			alphaBitmap.UnlockBits(alphaData);
+			decalBitmap.Dispose();
+			alphaBitmap.Dispose();
 			File.Delete(decal);
 			File.Delete(alpha);
-			bitmap3.UnlockBits(bitmapData3);
-			bitmap3.Save(diffuse, ImageFormat.Bmp);
-			bitmap3.Dispose();
-			File.Delete(text2);
+			diffuseBitmap.UnlockBits(diffuseData);
+			diffuseBitmap.Save(diffuse, ImageFormat.Bmp);
+			diffuseBitmap.Dispose();
+			File.Delete(tempFile);
 		}
 	}
 
@@ -133,129 +133,129 @@ namespace BraroTor
 	{
 		public float[] getAlpha(point3 color, int[] layerArray)
 		{
-			float[] array = new float[layerArray.Count<int>()];
-			point3 point = 1f - color;
+			float[] alphas = new float[layerArray.Count<int>()];
+			point3 inverse = 1f - color;
 			for (int i = 0; i < layerArray.Count<int>(); i++)
 			{
-				int num = layerArray[i];
-				point3 point2 = new point3();
-				switch (num)
+				int layer = layerArray[i];
+				point3 layerColor = new point3();
+				switch (layer)
 				{
 					case 1:
-						point2 = new point3(0f, 0f, 0f);
+						layerColor = new point3(0f, 0f, 0f);
 						break;
 					case 2:
-						point2 = new point3(1f, 1f, 1f);
+						layerColor = new point3(1f, 1f, 1f);
 						break;
 					case 3:
-						point2 = new point3(0f, 0f, 1f);
+						layerColor = new point3(0f, 0f, 1f);
 						break;
 					case 4:
-						point2 = new point3(1f, 1f, 0f);
+						layerColor = new point3(1f, 1f, 0f);
 						break;
 					case 5:
-						point2 = new point3(0f, 1f, 0f);
+						layerColor = new point3(0f, 1f, 0f);
 						break;
 					case 6:
-						point2 = new point3(1f, 0f, 1f);
+						layerColor = new point3(1f, 0f, 1f);
 						break;
 					case 7:
-						point2 = new point3(0f, 1f, 1f);
+						layerColor = new point3(0f, 1f, 1f);
 						break;
 					case 8:
-						point2 = new point3(1f, 0f, 0f);
+						layerColor = new point3(1f, 0f, 0f);
 						break;
 				}
-				float num2 = point2.x * color.x + (1f - point2.x) * point.x;
-				float num3 = point2.y * color.y + (1f - point2.y) * point.y;
-				float num4 = point2.z * color.z + (1f - point2.z) * point.z;
-				array[i] = num2 * num3 * num4;
+				float xWeight = layerColor.x * color.x + (1f - layerColor.x) * inverse.x;
+				float yWeight = layerColor.y * color.y + (1f - layerColor.y) * inverse.y;
+				float zWeight = layerColor.z * color.z + (1f - layerColor.z) * inverse.z;
+				alphas[i] = xWeight * yWeight * zWeight;
 			}
-			return array;
+			return alphas;
 		}
 
 		public int[] getLayerArray(int type)
 		{
-			int[] array = new int[type - 1];
+			int[] layers = new int[type - 1];
 			switch (type)
 			{
 				case 4:
-					array[0] = 3;
-					array[1] = 5;
-					array[2] = 7;
+					layers[0] = 3;
+					layers[1] = 5;
+					layers[2] = 7;
 					break;
 				case 8:
-					array[0] = 3;
-					array[1] = 5;
-					array[2] = 7;
-					array[3] = 2;
-					array[4] = 4;
-					array[5] = 6;
-					array[6] = 8;
+					layers[0] = 3;
+					layers[1] = 5;
+					layers[2] = 7;
+					layers[3] = 2;
+					layers[4] = 4;
+					layers[5] = 6;
+					layers[6] = 8;
 					break;
 			}
-			return array;
+			return layers;
 		}
 
 		public unsafe void createAlphaMaps(string filename, int[] layerArray)
 		{
-			Bitmap bitmap = new Bitmap(filename);
-			float[,,] array = new float[bitmap.Height, bitmap.Width, layerArray.Count<int>()];
-			BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
-			for (int i = 0; i < bitmap.Height; i++)
+			Bitmap mask = new Bitmap(filename);
+			float[,,] alphas = new float[mask.Height, mask.Width, layerArray.Count<int>()];
+			BitmapData maskData = mask.LockBits(new Rectangle(0, 0, mask.Width, mask.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
+			for (int i = 0; i < mask.Height; i++)
 			{
-				byte* ptr = (byte*)(void*)bitmapData.Scan0 + i * bitmapData.Stride;
-				for (int j = 0; j < bitmap.Width; j++)
+				byte* maskRow = (byte*)(void*)maskData.Scan0 + i * maskData.Stride;
+				for (int j = 0; j < mask.Width; j++)
 				{
-					float x = (float)(int)ptr[j * 3 + 2] / byte.MaxValue;
-					float y = (float)(int)ptr[j * 3 + 1] / byte.MaxValue;
-					float z = (float)(int)ptr[j * 3] / byte.MaxValue;
+					float x = (float)(int)maskRow[j * 3 + 2] / byte.MaxValue;
+					float y = (float)(int)maskRow[j * 3 + 1] / byte.MaxValue;
+					float z = (float)(int)maskRow[j * 3] / byte.MaxValue;
 					point3 color = new point3(x, y, z);
 					float[] alpha = getAlpha(color, layerArray);
 					for (int k = 0; k < alpha.Count<float>(); k++)
 					{
-						array[i, j, k] = alpha[k];
+						alphas[i, j, k] = alpha[k];
 					}
 				}
 			}
-			bitmap.UnlockBits(bitmapData);
+			mask.UnlockBits(maskData);
 			string directoryName = Path.GetDirectoryName(Path.GetFullPath(filename));
 			string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(filename);
-			for (int l = 0; l < layerArray.Count<int>(); l++)
+			for (int layer = 0; layer < layerArray.Count<int>(); layer++)
 			{
-				Bitmap bitmap2 = new Bitmap(bitmap.Width, bitmap.Height, PixelFormat.Format24bppRgb);
-				BitmapData bitmapData2 = bitmap2.LockBits(new Rectangle(0, 0, bitmap2.Width, bitmap2.Height), ImageLockMode.WriteOnly, bitmap2.PixelFormat);
-				string text = string.Concat(new object[]
+				Bitmap layerBitmap = new Bitmap(mask.Width, mask.Height, PixelFormat.Format24bppRgb);
+				BitmapData layerData = layerBitmap.LockBits(new Rectangle(0, 0, layerBitmap.Width, layerBitmap.Height), ImageLockMode.WriteOnly, layerBitmap.PixelFormat);
+				string layerFile = string.Concat(new object[]
 				{
 					directoryName,
 					"/",
 					fileNameWithoutExtension,
 					"_Layer",
-					l + 1,
+					layer + 1,
 					".bmp"
 				});
-				File.Delete(text);
-				for (int m = 0; m < bitmap2.Height; m++)
+				File.Delete(layerFile);
+				for (int i = 0; i < layerBitmap.Height; i++)
 				{
-					byte* ptr2 = (byte*)(void*)bitmapData2.Scan0 + m * bitmapData2.Stride;
-					for (int n = 0; n < bitmap2.Width; n++)
+					byte* layerRow = (byte*)(void*)layerData.Scan0 + i * layerData.Stride;
+					for (int j = 0; j < layerBitmap.Width; j++)
 					{
-						int num = (int)(array[m, n, l] * 255f);
-						if (num > 255)
+						int value = (int)(alphas[i, j, layer] * 255f);
+						if (value > 255)
 						{
-							num = 255;
+							value = 255;
 						}
-						byte b = (byte)num;
-						ptr2[n * 3 + 2] = b;
-						ptr2[n * 3 + 1] = b;
-						ptr2[n * 3] = b;
+						byte grey = (byte)value;
+						layerRow[j * 3 + 2] = grey;
+						layerRow[j * 3 + 1] = grey;
+						layerRow[j * 3] = grey;
 					}
 				}
-				bitmap2.UnlockBits(bitmapData2);
-				bitmap2.Save(text, ImageFormat.Bmp);
-				bitmap2.Dispose();
+				layerBitmap.UnlockBits(layerData);
+				layerBitmap.Save(layerFile, ImageFormat.Bmp);
+				layerBitmap.Dispose();
 			}
-			bitmap.Dispose();
+			mask.Dispose();
 		}
 	}
 }
