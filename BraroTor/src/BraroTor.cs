@@ -107,10 +107,10 @@ namespace BraroTor
 				byte* diffuseRow = (byte*)(void*)diffuseData.Scan0 + i * diffuseData.Stride;
 				for (int j = 0; j < width; j++)
 				{
-					float weight = (float)(int)alphaRow[j * 3] / byte.MaxValue;
-					byte red = (byte)((float)(int)diffuseRow[j * 3 + 2] * (1f - weight) + (float)(int)decalRow[j * 3 + 2] * weight);
-					byte green = (byte)((float)(int)diffuseRow[j * 3 + 1] * (1f - weight) + (float)(int)decalRow[j * 3 + 1] * weight);
-					byte blue = (byte)((float)(int)diffuseRow[j * 3] * (1f - weight) + (float)(int)decalRow[j * 3] * weight);
+					float weight = (float)alphaRow[j * 3] / byte.MaxValue;
+					byte red = (byte)(diffuseRow[j * 3 + 2] * (1f - weight) + decalRow[j * 3 + 2] * weight);
+					byte green = (byte)(diffuseRow[j * 3 + 1] * (1f - weight) + decalRow[j * 3 + 1] * weight);
+					byte blue = (byte)(diffuseRow[j * 3] * (1f - weight) + decalRow[j * 3] * weight);
 					diffuseRow[j * 3 + 2] = red;
 					diffuseRow[j * 3 + 1] = green;
 					diffuseRow[j * 3] = blue;
@@ -207,9 +207,9 @@ namespace BraroTor
 				byte* maskRow = (byte*)(void*)maskData.Scan0 + i * maskData.Stride;
 				for (int j = 0; j < mask.Width; j++)
 				{
-					float x = (float)(int)maskRow[j * 3 + 2] / byte.MaxValue;
-					float y = (float)(int)maskRow[j * 3 + 1] / byte.MaxValue;
-					float z = (float)(int)maskRow[j * 3] / byte.MaxValue;
+					float x = (float)maskRow[j * 3 + 2] / byte.MaxValue;
+					float y = (float)maskRow[j * 3 + 1] / byte.MaxValue;
+					float z = (float)maskRow[j * 3] / byte.MaxValue;
 					point3 color = new point3(x, y, z);
 					float[] alpha = getAlpha(color, layerArray);
 					for (int k = 0; k < alpha.Count<float>(); k++)
@@ -225,15 +225,7 @@ namespace BraroTor
 			{
 				Bitmap layerBitmap = new Bitmap(mask.Width, mask.Height, PixelFormat.Format24bppRgb);
 				BitmapData layerData = layerBitmap.LockBits(new Rectangle(0, 0, layerBitmap.Width, layerBitmap.Height), ImageLockMode.WriteOnly, layerBitmap.PixelFormat);
-				string layerFile = string.Concat(new object[]
-				{
-					directoryName,
-					"/",
-					fileNameWithoutExtension,
-					"_Layer",
-					layer + 1,
-					".bmp"
-				});
+				string layerFile = directoryName + "/" + fileNameWithoutExtension + "_Layer" + (layer + 1) + ".bmp";
 				File.Delete(layerFile);
 				for (int i = 0; i < layerBitmap.Height; i++)
 				{
