@@ -119,7 +119,7 @@ namespace BRATETOR.TextureTag
         {
             foreach(TextureDef tex in mTextures)
             {
-                // The comparison is ordinal-free but case-sensitive, and the first match in file
+                // The comparison is culture-aware and case-sensitive, and the first match in file
                 // order wins when names repeat.
                 if(string.Compare(tex.Name, name) == 0)
                 {
