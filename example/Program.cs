@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using BRATETOR.TextureTag;
 using BraroTor;
 
@@ -24,7 +23,7 @@ namespace Example
             if(command == "mask" && args.Length == 3)
             {
                 TerrainMaskConverter converter = new TerrainMaskConverter();
-                converter.createAlphaMaps(Path.GetFullPath(args[1]), converter.getLayerArray(int.Parse(args[2])));
+                converter.createAlphaMaps(args[1], converter.getLayerArray(int.Parse(args[2])));
                 return 0;
             }
             if(command == "decal" && args.Length == 4)
